@@ -1,0 +1,31 @@
+using System;
+using System.Runtime.InteropServices;
+using Midas;
+
+namespace KNmPrctlBD
+{
+    [ComVisible(true)]
+    [Guid("024ED3AE-EBE5-46E2-8CCC-384CF71885E3")]
+
+    public interface IKNmPrctl
+    {
+        void Set_Appserver(string valueA, string valueB);
+
+        int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
+
+        int Generic(object pDataIN, out object pDataOUT);
+
+        DateTime BuscarFechaServidor();
+
+        void ActualizarSalidas(string pStCodProg);
+
+        void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT);
+
+        int GenerarRMT(object pDataIN);
+
+        void AsignaEmpresa(object pDataIN);
+
+        int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError);
+    }
+
+}
