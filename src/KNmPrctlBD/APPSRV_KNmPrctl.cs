@@ -18,7 +18,7 @@ namespace KNmPrctlBD
     {
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object objResult, oResult1, oResult2;
+            object objResult;
 
             try
             {
@@ -36,21 +36,21 @@ namespace KNmPrctlBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                oResult1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oResult1 == null)
+                objResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (objResult == null)
                     return System.DBNull.Value;
                 else
-                    return oResult1;
+                    return objResult;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
 
-                oResult2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oResult2 == null)
+                objResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (objResult == null)
                     return System.DBNull.Value;
                 else
-                    return oResult2;
+                    return objResult;
 
             }
             catch (Exception ex)
@@ -80,9 +80,6 @@ namespace KNmPrctlBD
                 pObjParams[0] = Params;
             }
 
-            object[] pObjParams1;
-            object[] pObjParams2;
-
             try
             {
                 objValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pObjParams, ref OwnerData);
@@ -97,16 +94,14 @@ namespace KNmPrctlBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                pObjParams1 = pObjParams;
-                objValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pObjParams1, ref OwnerData);
+                objValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pObjParams, ref OwnerData);
                 Params = "";
                 return objValue;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                pObjParams2 = pObjParams;
-                objValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pObjParams2, ref OwnerData);
+                objValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pObjParams, ref OwnerData);
                 Params = "";
                 return objValue;
             }
@@ -483,12 +478,6 @@ namespace KNmPrctlBD
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             object[] pDataOuts;
-            object[] ptDataINa;
-            object[] ptDataOuta;
-            int resulta;
-            object[] ptDataINb;
-            object[] ptDataOutb;
-            int resultb;
 
             try
             {
@@ -506,21 +495,19 @@ namespace KNmPrctlBD
             {
                 InicializaServer();
 
-                ptDataINa = (object[])pDataIN;
-                resulta = com.EjecutarSQL(ptDataINa, out ptDataOuta, out pStError);
-                pDataOUT = ptDataOuta;
+                int result = com.EjecutarSQL((object[])pDataIN, out pDataOuts, out pStError);
+                pDataOUT = pDataOuts;
 
-                return resulta;
+                return result;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
 
-                ptDataINb = (object[])pDataIN;
-                resultb = com.EjecutarSQL(ptDataINb, out ptDataOutb, out pStError);
-                pDataOUT = ptDataOutb;
+                int result = com.EjecutarSQL((object[])pDataIN, out pDataOuts, out pStError);
+                pDataOUT = pDataOuts;
 
-                return resultb;
+                return result;
             }
             catch (Exception ex)
             {
