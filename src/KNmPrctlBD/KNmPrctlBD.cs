@@ -15,7 +15,7 @@ namespace KNmPrctlBD
     public partial class KNmPrctl : IKNmPrctl, IAppServer, IDisposable
     {
         IKNmPrctlWCF com;
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         object g_data_in;
         object g_data_out;
